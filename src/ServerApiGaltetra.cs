@@ -970,4 +970,10 @@ namespace Renmeno.InvoiceScanner
         public List<CompanyVatPayerReliabilityAccount> CompanyAccounts { get; set; }
     }
 
+    public class CompanyVatPayerReliabilityAccount
+    {
+        public string AccountNumber { get; set; }
+        public string BankCode { get; set; }
+    }
+
 }

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Renmeno.InvoiceScanner
+{
+    public partial class App : Application
+    {
+    }
+}
