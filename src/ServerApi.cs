@@ -540,7 +540,7 @@ namespace Renmeno.InvoiceScanner
                 {
                     var response = JsonConvert.DeserializeObject<JsonResponse>(Encoding.UTF8.GetString(result));
                     MessageBox.Show(response.Message);
-                    return true;
+                    return response.Success;
                 }
                 catch (Exception ex)
                 {

@@ -549,7 +549,7 @@ namespace Renmeno.InvoiceScanner
                     var model = JsonConvert.DeserializeObject<JsonResponse>(json);
 
                     System.Windows.MessageBox.Show(model.Message);
-                    return true;
+                    return model.Success;
                 }
                 catch (Exception exception)
                 {
