@@ -99,7 +99,7 @@ namespace Renmeno.InvoiceScanner.Windows
             if (this._partner == null)
             {
                 partner.BankAccounts = fields.CistoUctu == "" ? new List<PartnerResponse.BankAccountSimple>() : new List<PartnerResponse.BankAccountSimple> { new PartnerResponse.BankAccountSimple { BankNumber = fields.CistoUctu, BankCode = fields.KodBanky } };
-                saved = serverApi.InsertPartner(this._parentWindow.IsId, partner, this._token);
+                saved = serverApi.InsertPartner(this._parentWindow.InnerSpaceId, partner, this._token);
             }
             else
             {

@@ -6,13 +6,13 @@ namespace Renmeno.InvoiceScanner.Windows
 {
     public partial class SelectPartnerwindow : Window
     {
-        public int IsId { get; set; }
+        public int InnerSpaceId { get; set; }
         public MainWindow Window { get; set; }
         public AutentificateResponse.TokenData Token;
 
-        public SelectPartnerwindow(MainWindow window, int selectedIsId, AutentificateResponse.TokenData token)
+        public SelectPartnerwindow(MainWindow window, int selectedInnerSpaceId, AutentificateResponse.TokenData token)
         {
-            this.IsId = selectedIsId;
+            this.InnerSpaceId = selectedInnerSpaceId;
             this.Window = window;
             this.Token = token;
 
@@ -23,9 +23,9 @@ namespace Renmeno.InvoiceScanner.Windows
         public void ReloadPartners()
         {
             LbPartners.Items.Clear();
-            foreach (var dt in Window.GetServerApi(false).GetPartners(this.IsId, this.TboSearchedText.Text.Trim(), this.Token))
+            foreach (var partner in Window.GetServerApi(false).GetPartners(this.InnerSpaceId, this.TboSearchedText.Text.Trim(), this.Token))
             {
-                LbPartners.Items.Add(new PartnerControl(dt, this.Window, this, this.Token));
+                LbPartners.Items.Add(new PartnerControl(partner, this.Window, this, this.Token));
             }
         }
 
