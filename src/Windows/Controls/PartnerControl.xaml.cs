@@ -23,21 +23,21 @@ namespace Renmeno.InvoiceScanner.Windows.Controls
 
             this.LblPartnerContact.Content = "IČ:" + partner.Ic + ", DIČ: " + partner.Dic + ", " + partner.Street + ", " + partner.Zip + " " + partner.City + ", " + partner.Country;
 
-            var bankPartPbText = "";
+            var bankAccountsText = "";
             var sep = "";
             foreach (var bankAccount in partner.BankAccounts)
             {
                 if (!string.IsNullOrWhiteSpace(bankAccount.BankCode))
                 {
-                    bankPartPbText += sep + bankAccount.BankNumber + " / " + bankAccount.BankCode;
+                    bankAccountsText += sep + bankAccount.BankNumber + " / " + bankAccount.BankCode;
                 }
                 else
                 {
-                    bankPartPbText += sep + bankAccount.BankNumber;
+                    bankAccountsText += sep + bankAccount.BankNumber;
                 }
                 sep = "; ";
             }
-            this.LblPartnerBankContact.Content = bankPartPbText;
+            this.LblPartnerBankContact.Content = bankAccountsText;
             this.MouseDoubleClick += PartnerControl_MouseDoubleClick;
 
         }
