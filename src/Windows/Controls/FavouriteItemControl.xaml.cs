@@ -17,7 +17,7 @@ namespace Renmeno.InvoiceScanner.Windows.Controls
             this.LblDescription.Content = record.Firma + ", " + record.Mesto + ", " + record.Ulice + ", " + record.Psc;
             this._parentWindow = parentWindow;
             this.Record = record;
-            this.MouseDoubleClick += new MouseButtonEventHandler(this.FavouriteItemControl_MouseDoubleClick);
+            this.MouseDoubleClick += this.FavouriteItemControl_MouseDoubleClick;
         }
 
         private void FavouriteItemControl_MouseDoubleClick(object sender, MouseButtonEventArgs e)
