@@ -25,7 +25,7 @@ namespace Renmeno.InvoiceScanner.Windows
             }
         }
 
-        public void UserRecord(FavoriteRecord record)
+        public void UseRecord(FavoriteRecord record)
         {
             this._parentWindow.FillFields(record);
             this.Close();

@@ -22,7 +22,7 @@ namespace Renmeno.InvoiceScanner.Windows.Controls
 
         private void FavouriteItemControl_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            this._parentWindow.UserRecord(this.Record);
+            this._parentWindow.UseRecord(this.Record);
         }
 
         private void BtnDeleteRecord_OnClick(object sender, RoutedEventArgs e)
