@@ -68,21 +68,21 @@ namespace Renmeno.InvoiceScanner.Data
                 Directory.CreateDirectory(directory);
             }
             var file = Path.Combine(directory, "CertSettings.dat");
-            CertSettings apiDataRecord = null;
+            CertSettings certSettings = null;
             try
             {
 
                 using (var fs = new FileStream(file, FileMode.Open, FileAccess.Read))
                 {
                     var serializer = new XmlSerializer(typeof(CertSettings));
-                    apiDataRecord = (CertSettings)serializer.Deserialize(XmlReader.Create(fs));
+                    certSettings = (CertSettings)serializer.Deserialize(XmlReader.Create(fs));
                 }
             }
             catch (Exception)
             {
-                apiDataRecord = new CertSettings();
+                certSettings = new CertSettings();
             }
-            return apiDataRecord;
+            return certSettings;
         }
 
     }
