@@ -176,17 +176,17 @@ namespace Renmeno.InvoiceScanner
                 }
                 try
                 {
-                    var insertInvoiceResponse =
+                    var searchProjectResponse =
                         JsonConvert.DeserializeObject<SearchProjectResponse>(Encoding.UTF8.GetString(result));
-                    if (!insertInvoiceResponse.Success)
+                    if (!searchProjectResponse.Success)
                     {
-                        MessageBox.Show(insertInvoiceResponse.Message);
+                        MessageBox.Show(searchProjectResponse.Message);
                         return;
                     }
-                    if (insertInvoiceResponse.Data != null)
+                    if (searchProjectResponse.Data != null)
                     {
-                        projectInfo = insertInvoiceResponse.Data.Name;
-                        projectId = insertInvoiceResponse.Data.Id;
+                        projectInfo = searchProjectResponse.Data.Name;
+                        projectId = searchProjectResponse.Data.Id;
                     }
 
                 }
@@ -231,19 +231,19 @@ namespace Renmeno.InvoiceScanner
                 }
                 try
                 {
-                    var insertInvoiceResponse =
+                    var searchOrderResponse =
                         JsonConvert.DeserializeObject<SearchOrderResponse>(Encoding.UTF8.GetString(result));
-                    if (!insertInvoiceResponse.Success)
+                    if (!searchOrderResponse.Success)
                     {
-                        MessageBox.Show(insertInvoiceResponse.Message);
+                        MessageBox.Show(searchOrderResponse.Message);
                         return;
                     }
-                    if (insertInvoiceResponse.Data != null)
+                    if (searchOrderResponse.Data != null)
                     {
-                        orderId = insertInvoiceResponse.Data.Id;
-                        orderInfo = insertInvoiceResponse.Data.Name;
-                        projectInfo = insertInvoiceResponse.Data.ProjectName;
-                        projectId = insertInvoiceResponse.Data.ProjectId;
+                        orderId = searchOrderResponse.Data.Id;
+                        orderInfo = searchOrderResponse.Data.Name;
+                        projectInfo = searchOrderResponse.Data.ProjectName;
+                        projectId = searchOrderResponse.Data.ProjectId;
                     }
                 }
                 catch (Exception ex)
@@ -484,15 +484,15 @@ namespace Renmeno.InvoiceScanner
                 }
                 try
                 {
-                    var insertInvoiceResponse =
+                    var insertReceiptResponse =
                         JsonConvert.DeserializeObject<JsonResponse>(Encoding.UTF8.GetString(result));
-                    if (!insertInvoiceResponse.Success)
+                    if (!insertReceiptResponse.Success)
                     {
-                        callback(false, insertInvoiceResponse.Message);
+                        callback(false, insertReceiptResponse.Message);
                         return;
                     }
 
-                    callback(true, insertInvoiceResponse.Message);
+                    callback(true, insertReceiptResponse.Message);
                     return;
                 }
                 catch (Exception ex)
