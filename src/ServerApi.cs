@@ -637,10 +637,10 @@ namespace Renmeno.InvoiceScanner
 
         private static string ComputeSha512Hash(string rawData)
         {
-            using (SHA512 sha256Hash = SHA512.Create())
+            using (SHA512 sha512 = SHA512.Create())
             {
                 // ComputeHash - returns byte array  
-                byte[] bytes = sha256Hash.ComputeHash(Encoding.UTF8.GetBytes(rawData));
+                byte[] bytes = sha512.ComputeHash(Encoding.UTF8.GetBytes(rawData));
 
                 // Convert byte array to a string   
                 StringBuilder builder = new StringBuilder();
