@@ -350,7 +350,7 @@ namespace Renmeno.InvoiceScanner
                     var json = Encoding.UTF8.GetString(response);
                     var model = JsonConvert.DeserializeObject<ListInnerSpacesResponse>(json);
 
-                    return model.Data; ;
+                    return model.Data;
                 }
                 catch (Exception)
                 {
