@@ -782,8 +782,7 @@ namespace Renmeno.InvoiceScanner
 
             if (ic.Length != 8) return false;
 
-            int i = 0;
-            if (!int.TryParse(ic, out i)) return false;
+            if (!int.TryParse(ic, out _)) return false;
 
             return true;
         }
